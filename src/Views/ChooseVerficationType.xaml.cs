@@ -1,0 +1,39 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace FlashLink.Views
+{
+    /// <summary>
+    /// ChooseVerificationType.xaml 的交互逻辑
+    /// </summary>
+    public partial class ChooseVerificationType : Window
+    {
+        public int flag = 0;
+        public ChooseVerificationType()
+        {
+            InitializeComponent();
+        }
+        private void WD_Click(object sender, RoutedEventArgs e)
+        {
+            flag = 1;
+            DialogResult = true;
+        }
+
+        private void SD_Click(object sender, RoutedEventArgs e)
+        {
+            flag = 2;
+            DialogResult = true;
+        }
+
+        private void WSD_Click(object sender, RoutedEventArgs e)
+        {
+            flag = 3;
+            DialogResult = true;
+        }
+
+        private void Cancel_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}
