@@ -1,6 +1,8 @@
 using System.Windows;
 using System.Windows.Threading;
 
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace FlashLink
 {
     /// <summary>

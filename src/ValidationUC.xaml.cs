@@ -93,7 +93,7 @@ namespace FlashLink
             int loopIndex = 0;
             //清空渲染
             myPane.CurveList.Clear();
-            myPane.YAxis.LineHObjs.Clear();
+            myPane.GraphObjList.Clear();
             string strChain = LanguageResourceHelper.GetMessage("ChainStr");
 
             List<DateTime> tempallDateTime = new List<DateTime>();
@@ -200,20 +200,24 @@ namespace FlashLink
                     System.Drawing.Color LimitColor = System.Drawing.Color.FromArgb(ViewModel.LimitColor.Value.A, ViewModel.LimitColor.Value.R, ViewModel.LimitColor.Value.G, ViewModel.LimitColor.Value.B);
                     if (ViewModel.IsShowUpperLimit)
                     {
-                        LineHObj limitline = myPane.YAxis.AddHLine(LimitColor);
+                        LineObj limitline = new LineObj(LimitColor, 0, 0, 1, 0);
+                        limitline.Location.CoordinateFrame = CoordType.XChartFractionYScale;
+                        myPane.GraphObjList.Add(limitline);
                         limitline.Line.Style = System.Drawing.Drawing2D.DashStyle.Dash;
                         //显示图表检验上限
-                        limitline.Value = ViewModel.UpperLimit;
+                        limitline.Location.Y = ViewModel.UpperLimit;
                         //near line1 and line2 is limit 
                         limitline.Line.Width = 1.5F;
                         limitline.Tag = "上限";
                     }
                     if (ViewModel.IsShowLowerLimit)
                     {
-                        LineHObj limitline = myPane.YAxis.AddHLine(LimitColor);
+                        LineObj limitline = new LineObj(LimitColor, 0, 0, 1, 0);
+                        limitline.Location.CoordinateFrame = CoordType.XChartFractionYScale;
+                        myPane.GraphObjList.Add(limitline);
                         limitline.Line.Style = System.Drawing.Drawing2D.DashStyle.Dash;
                         //显示图表检验下限
-                        limitline.Value = ViewModel.LowerLimit;
+                        limitline.Location.Y = ViewModel.LowerLimit;
                         //near line1 and line2 is limit 
                         limitline.Line.Width = 1.5F;
                         limitline.Tag = "下限";

@@ -1271,7 +1271,7 @@ namespace FlashLink.ViewModel
                  
                 BaseFont basefont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false);
                 iTextSharp.text.Font contentfont = new iTextSharp.text.Font(basefont, 8);
-                contentfont.Color = BaseColor.BLACK;
+                contentfont.Color = BaseColor.Black;
                 PdfContentByte conbyte = writer.DirectContent;
                 conbyte.SetCharacterSpacing(1.3f);
                 Phrase ph = new Phrase(string.Format("第{0}页", writer.PageNumber), contentfont);

@@ -13,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using FlashLink.config;
 using FlashLink.Model;
 using FlashLink.Util;
 using FlashLink.Views;
@@ -70,6 +71,8 @@ namespace FlashLink.styles.CustomControl
             this.CommandBindings.Add(new CommandBinding(TimeCalibrationWindowOpenCommand, new ExecutedRoutedEventHandler(ShowTimeCalibrationWindow)));
             this.CommandBindings.Add(new CommandBinding(CustomWindow.AboutCommand, new ExecutedRoutedEventHandler(ShowAbout)));
             this.CommandBindings.Add(new CommandBinding(CustomWindow.MenuPopupCommand, new ExecutedRoutedEventHandler(MenuPopsButtonClick)));
+            this.CommandBindings.Add(new CommandBinding(CustomWindow.ChineseMenuClickCommand, new ExecutedRoutedEventHandler(ChineseLanguageClick)));
+            this.CommandBindings.Add(new CommandBinding(CustomWindow.EnglishMenuClickCommand, new ExecutedRoutedEventHandler(EnglishLanguageClick)));
             CommonSetting = SettingHelper.GetSetting<CommonSetting>(SettingHelper.CommonSettingPath);
 
         }
@@ -77,6 +80,10 @@ namespace FlashLink.styles.CustomControl
         public override void OnApplyTemplate()
         {
             MenusPopup = GetRequiredTemplateChild<Popup>("MenuPopup");
+            ChineseLanguageMenu = GetRequiredTemplateChild<MenuItem>("ChineseLanguageMenu");
+            EnglishLanguageMenu = GetRequiredTemplateChild<MenuItem>("EnglishLanguageMenu");
+            EnglishLanguageMenu.IsChecked = LanguageResourceHelper.CurrentLanguage == GlobalConstants.LanguageEnglish;
+            ChineseLanguageMenu.IsChecked = !EnglishLanguageMenu.IsChecked;
         }
         /// <summary>
         /// A missing part gives null rather than an error; the cast throws only when a part of that
@@ -181,6 +188,8 @@ namespace FlashLink.styles.CustomControl
 
         private void SetLanguageResource(string language)
         {
+            // Reread first, so settings saved elsewhere since this window opened are kept.
+            CommonSetting = SettingHelper.GetSetting<CommonSetting>(SettingHelper.CommonSettingPath);
             var mergedDictionaries = Application.Current.Resources.MergedDictionaries;
             // Only these two exact names change the language; any other string leaves it
             // unchanged, but the setting is still saved.
