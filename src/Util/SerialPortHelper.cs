@@ -556,7 +556,8 @@ namespace FlashLink.Util
                         {
                             if (channelInfos[index].ChainDataType == EnumChainDataType.Temperature ||
                                 channelInfos[index].ChainDataType == EnumChainDataType.Humidity ||
-                                channelInfos[index].ChainDataType == EnumChainDataType.Gas_Pressure)
+                                channelInfos[index].ChainDataType == EnumChainDataType.Gas_Pressure ||
+                                channelInfos[index].ChainDataType == EnumChainDataType.Pressure)
                             {
                                 mutilCount = 10;
                             }
