@@ -89,19 +89,26 @@ namespace LoggerDevice
             {
                 var received = new List<byte>();
                 var buffer = new byte[4096];
-                int count;
-                while ((count = port.Read(buffer, 0, buffer.Length)) > 0)
+                try
                 {
-                    received.AddRange(buffer.Take(count));
-                    byte[] frame;
-                    while ((frame = TakeFrame(received)) != null)
+                    int count;
+                    while ((count = port.Read(buffer, 0, buffer.Length)) > 0)
                     {
-                        var reply = Handle(frame);
-                        if (reply == null)
-                            continue;
-                        port.Write(reply, 0, reply.Length);
-                        port.Flush();
+                        received.AddRange(buffer.Take(count));
+                        byte[] frame;
+                        while ((frame = TakeFrame(received)) != null)
+                        {
+                            var reply = Handle(frame);
+                            if (reply == null)
+                                continue;
+                            port.Write(reply, 0, reply.Length);
+                            port.Flush();
+                        }
                     }
+                }
+                catch (IOException)
+                {
+                    // the pty pair was closed
                 }
             }
         }
