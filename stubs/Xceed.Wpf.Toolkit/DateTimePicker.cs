@@ -27,10 +27,12 @@ namespace Xceed.Wpf.Toolkit
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var picker = (DateTimePicker)d;
-            var text = picker.Value?.ToString(Format, CultureInfo.InvariantCulture) ?? "";
-            if (picker.Text != text)
-                picker.Text = text;
+            ((DateTimePicker)d).ShowValue();
+        }
+
+        private void ShowValue()
+        {
+            Text = Value?.ToString(Format, CultureInfo.InvariantCulture) ?? "";
         }
 
         protected override void OnLostFocus(RoutedEventArgs e)
@@ -41,8 +43,7 @@ namespace Xceed.Wpf.Toolkit
                 Value = null;
             else if (DateTime.TryParse(Text, CultureInfo.CurrentCulture, DateTimeStyles.None, out value))
                 Value = value;
-            else
-                OnValueChanged(this, new DependencyPropertyChangedEventArgs());
+            ShowValue();
         }
     }
 }
