@@ -59,7 +59,7 @@ namespace FlashLink
                 {
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
-                        System.Windows.MessageBox.Show(LanguageResourceHelper.GetMessage("ValidationWindow_ChainDataTypeMissingMessage1") + ViewModel.DataTypeSelectValue.GetDescription() + LanguageResourceHelper.GetMessage("ValidationWindow_ChainDataTypeMissingMessage1"));
+                        System.Windows.MessageBox.Show(LanguageResourceHelper.GetMessage("ValidationWindow_ChainDataTypeMissingMessage1") + ViewModel.DataTypeSelectValue.GetDescription() + LanguageResourceHelper.GetMessage("ValidationWindow_ChainDataTypeMissingMessage2"));
                     });
                     return;
                 }
@@ -290,12 +290,14 @@ namespace FlashLink
             }
             try
             {
-                int AuniformityTotal = ViewModel.DataList[0].FinalFilterData.Count;
+                //只统计启用的曲线，停用曲线的FinalFilterData不再刷新
+                var firstFinalFilterData = ViewModel.DataList.FirstOrDefault(e => e.Enable)?.FinalFilterData ?? new List<DataModel>();
+                int AuniformityTotal = firstFinalFilterData.Count;
                 int FailCunt = 0;
                 List<string> FailChainNameList = new List<string>();
                 double uniformi = 0;
                 loopIndex = 0;
-                foreach (var item in ViewModel.DataList[0].FinalFilterData)
+                foreach (var item in firstFinalFilterData)
                 {
                     double maxValue = 0;
                     double minValue = 0;
@@ -303,6 +305,11 @@ namespace FlashLink
                     loopIndex = 0;
                     foreach (DataAnalysis d in ViewModel.DataList)
                     {
+                        if (!d.Enable)
+                        {
+                            loopIndex++;
+                            continue;
+                        }
                         var m = d.FinalFilterData.FirstOrDefault(o => o.RecordDateTime == item.RecordDateTime);
                         if (m != null)
                         {

@@ -113,6 +113,33 @@ namespace FlashLink.Tests
         }
 
         [Fact]
+        public void AlarmsLeaveOutAnEntryThatIsEmptyOrNotANumber()
+        {
+            var helper = fixture.Connected();
+            var chainsInfo = new List<ChainModel>
+            {
+                new ChainModel { ChainParameter = "1", ChainDataType = EnumChainDataType.Count },
+                new ChainModel { ChainParameter = "2", ChainDataType = EnumChainDataType.Temperature }
+            };
+
+            // the entry left out still counts as its channel, so the next one is scaled as temperature
+            helper.SaveChainAlarmProperty(new List<WarningProperty>
+            {
+                new WarningProperty { Enable = true, LowerLimit = "", UpperLimit = "8" },
+                new WarningProperty { Enable = true, LowerLimit = "-5.5", UpperLimit = "8" }
+            }, chainsInfo);
+            Assert.Equal((-55, 80), ((int)State.Channels[0].AlarmLow, (int)State.Channels[0].AlarmHigh));
+
+            // the length sent counts only the entries sent, so the logger takes the frame
+            helper.SaveChainAlarmProperty(new List<WarningProperty>
+            {
+                new WarningProperty { Enable = true, LowerLimit = "abc", UpperLimit = "8" },
+                new WarningProperty { Enable = false, LowerLimit = "30", UpperLimit = "70.5" }
+            }, chainsInfo);
+            Assert.Equal((false, 300, 705), (State.Channels[0].Alarm, (int)State.Channels[0].AlarmLow, (int)State.Channels[0].AlarmHigh));
+        }
+
+        [Fact]
         public void DownloadGivesBackEveryRecord()
         {
             var helper = fixture.Connected();

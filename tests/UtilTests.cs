@@ -88,18 +88,24 @@ namespace FlashLink.Tests
         }
 
         [Fact]
-        public void SettingHelperFallsBackToTheShippedDefaults()
+        public void SettingHelperFallsBackToTheShippedDefaultsAndSavesToTheUserFile()
         {
             var userPath = SettingHelper.CommonSettingPath;
             try
             {
-                SettingHelper.CommonSettingPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "commonSetting.json");
+                var path = SettingHelper.CommonSettingPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "commonSetting.json");
 
                 var setting = SettingHelper.GetSetting<CommonSetting>(SettingHelper.CommonSettingPath);
 
                 Assert.Equal(GlobalConstants.LanguageChinese, setting.Language);
                 Assert.False(setting.AutoDownload);
-                Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config", "commonSetting.json"), SettingHelper.CommonSettingPath);
+                Assert.Equal(path, SettingHelper.CommonSettingPath);
+
+                setting.AutoDownload = true;
+                SettingHelper.SaveSetting(setting, SettingHelper.CommonSettingPath);
+
+                Assert.True(SettingHelper.GetSetting<CommonSetting>(path).AutoDownload);
+                Assert.False(SettingHelper.GetSetting<CommonSetting>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config", "commonSetting.json")).AutoDownload);
             }
             finally
             {

@@ -183,7 +183,7 @@ namespace FlashLink.Model
                 if(value== EnumStartupMode.ManualMode)
                 {
                     // Manual mode shows the start and stop ways as text instead of combo boxes,
-                    // and hides and disables the start-time and stop-time inputs.
+                    // and hides and disables the start-time, stop-time and stop-count inputs.
                     this.StartModeComboboxVisible = Visibility.Collapsed;
                     this.StartModeTextVisible = Visibility.Visible;
 
@@ -192,6 +192,8 @@ namespace FlashLink.Model
 
                     this.StopTimeEnable = false;
                     this.StopTimeVisiable = Visibility.Collapsed;
+                    this.StopTimesEnable = false;
+                    this.StopTimesVisiable = Visibility.Collapsed;
 
                     this.StopModeComboboxVisible = Visibility.Collapsed;
                     this.StopModeTextVisible = Visibility.Visible;

@@ -541,7 +541,10 @@ namespace FlashLink.Util
                 alarmList.ForEach(e =>
                 {
                     if (string.IsNullOrEmpty(e.LowerLimit) || string.IsNullOrEmpty(e.UpperLimit))
+                    {
+                        index++;
                         return;
+                    }
 
                     Decimal lowerLimit, upLimit;
                     if (Decimal.TryParse(e.LowerLimit, out lowerLimit) && Decimal.TryParse(e.UpperLimit, out upLimit))
@@ -575,7 +578,7 @@ namespace FlashLink.Util
                     }
                     index++;
                 });
-                sendList.Add((byte) (2 + 5*index));
+                sendList.Add((byte) (2 + dataRange.Count));
                 sendList.AddRange(dataRange);
                 sendList.Add(CustomExtension.CalculateSumOfBytes(sendList));
                 sendList.Add(byte.Parse("3E", System.Globalization.NumberStyles.HexNumber)); //帧尾

@@ -29,11 +29,11 @@ namespace FlashLink.Util
             {
                 if (path == MailSettingPath)
                 {
-                    path = MailSettingPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config", "mailsetting.json");
+                    path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config", "mailsetting.json");
                 }
                 else if (path == CommonSettingPath)
                 {
-                    path = CommonSettingPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config", "commonSetting.json");
+                    path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config", "commonSetting.json");
                 }
                 else
                 {

@@ -446,6 +446,13 @@ namespace FlashLink.ViewModel
 				data.Alarm = result[13] == 0x00 ? false : true;  //是否报警开启
 				data.MinAlarm = result.GetRange(15, 2).BytesToInt() / unitTag; //报警下限
 				data.MaxAlarm = result.GetRange(17, 2).BytesToInt() / unitTag; //报警上限
+				if (data.ChainUnit == EnumChainUnit.Fahrenheit)
+				{
+					data.MinValue = UpdateTemperatureValue(data.MinValue, true);
+					data.MaxValue = UpdateTemperatureValue(data.MaxValue, true);
+					data.MinAlarm = UpdateTemperatureValue(data.MinAlarm, true);
+					data.MaxAlarm = UpdateTemperatureValue(data.MaxAlarm, true);
+				}
 
 				DeviceParametersData.ChainsInfo.Add(data);
 
@@ -591,6 +598,12 @@ namespace FlashLink.ViewModel
 				{
 					viewModel.Percentage = 100;
 				}));
+				//华氏度通道的读数由摄氏度换算
+				DeviceParametersData.ChainsInfo.Where(o => o.ChainUnit == EnumChainUnit.Fahrenheit).ToList().ForEach(o =>
+				{
+					var property = typeof(DataModel).GetProperty("Chain" + o.ChainParameter + "Value");
+					TotalDataList.ForEach(e => property.SetValue(e, UpdateTemperatureValue((double)property.GetValue(e), true)));
+				});
 				//解析完成排序后再进行丢进数据列表里
 				var orderData = TotalDataList.OrderBy(o => o.RecordDateTime);
 				DataList = new ObservableCollection<DataModel>(orderData);
@@ -666,6 +679,7 @@ namespace FlashLink.ViewModel
 				parameters.FirstRecordDate = DataList.FirstOrDefault()?.RecordDateTime.ToString("yyyy-MM-dd HH:mm:ss");
 				parameters.LastRecordData = DataList.LastOrDefault()?.RecordDateTime.ToString("yyyy-MM-dd HH:mm:ss");
 
+				initColor = initColor || DeviceParametersData.DataStatisticeList.Count != DeviceParametersData.ChainsInfo.Count;
 				if (initColor)
 				{
 					System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -889,7 +903,7 @@ namespace FlashLink.ViewModel
 			}
 			else
 			{
-				var tsRemaining = new TimeSpan(0, 0, (DeviceParametersData.MemoryCapacity - DeviceParametersData.SavedNumber) * DeviceParametersData.SavedTimeInterval);
+				var tsRemaining = TimeSpan.FromSeconds((long)(DeviceParametersData.MemoryCapacity - DeviceParametersData.SavedNumber) * DeviceParametersData.SavedTimeInterval);
 
 				TreeNodes[0].ChildNodes.Add(new TreeNode()
 				{
@@ -1245,6 +1259,10 @@ namespace FlashLink.ViewModel
 		{
 			double result = 0;
 
+			if (value == -3276.7 || value == -32767)
+			{
+				return value;
+			}
 			if (updateToFahrenheit)
 			{
 				result = 32D + value * 1.8D;

@@ -193,8 +193,9 @@ namespace FlashLink.ViewModel
             param.ChainsInfo.ForEach(o =>
             {
                 var item = new WarningProperty();
-                item.LowerLimit = o.MinAlarm.ToString();
-                item.UpperLimit = o.MaxAlarm.ToString();
+                // 记录仪按摄氏度保存报警值，华氏度显示的通道换算回摄氏度
+                item.LowerLimit = (o.ChainUnit == EnumChainUnit.Fahrenheit ? Math.Round((o.MinAlarm - 32D) / 1.8D, 1) : o.MinAlarm).ToString();
+                item.UpperLimit = (o.ChainUnit == EnumChainUnit.Fahrenheit ? Math.Round((o.MaxAlarm - 32D) / 1.8D, 1) : o.MaxAlarm).ToString();
                 item.Enable = o.Alarm;
                 ParamModel.WarningPropertyList.Add(item);
             });

@@ -198,6 +198,8 @@ namespace FlashLink.ViewModel
             }
             catch (Exception)
             {
+                msg.Dispose();
+                client.Dispose();
                 MessageBox.Show(LanguageResourceHelper.GetMessage("MessageMailSettingIncorrect"));
                 return;
             }
@@ -209,6 +211,12 @@ namespace FlashLink.ViewModel
             catch (SmtpException ex)
             {
                 MessageBox.Show(ex.Message, LanguageResourceHelper.GetMessage("MessageSendFailed"));
+            }
+            finally
+            {
+                //释放附件文件
+                msg.Dispose();
+                client.Dispose();
             }
         }
 

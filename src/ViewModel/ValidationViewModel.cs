@@ -304,20 +304,20 @@ namespace FlashLink.ViewModel
                     dataAnalysis.TotalData = dlk.DataList;
                     dataAnalysis.FilterData = dlk.DataList;
                     dataAnalysis.FinalFilterData = new List<DataModel>();
-                    Application.Current.Dispatcher.Invoke(() =>
-                    {
-                        DataList.Add(dataAnalysis);
-                    });
 
                     string chainParameter = (dlk.DeviceInfo.ChainsInfo.FirstOrDefault(e => e.ChainDataType == DataTypeSelectValue))?.ChainParameter;
                     if (String.IsNullOrEmpty(chainParameter))
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            System.Windows.Forms.MessageBox.Show(LanguageResourceHelper.GetMessage("ValidationWindow_ChainDataTypeMissingMessage1") + DataTypeSelectValue.GetDescription() + LanguageResourceHelper.GetMessage("ValidationWindow_ChainDataTypeMissingMessage1"));
+                            System.Windows.Forms.MessageBox.Show(LanguageResourceHelper.GetMessage("ValidationWindow_ChainDataTypeMissingMessage1") + DataTypeSelectValue.GetDescription() + LanguageResourceHelper.GetMessage("ValidationWindow_ChainDataTypeMissingMessage2"));
                         });
                         return;
                     }
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        DataList.Add(dataAnalysis);
+                    });
                     RelatedChainIndexList.Add(int.Parse(chainParameter));
                     indexCount++;
                 }
@@ -870,7 +870,7 @@ namespace FlashLink.ViewModel
                               {
                                   var buffer = ms.ToArray();
 
-                                  fs.WriteAsync(buffer, 0, buffer.Length);//把buffer流写入fs
+                                  fs.Write(buffer, 0, buffer.Length);//把buffer流写入fs
                                   fs.Flush();
                               }
                           }

@@ -3,6 +3,7 @@
  * model, recalculates its statistics, then closes; Cancel closes without touching the chart.
  */
 using FlashLink.ViewModel;
+using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -22,8 +23,8 @@ namespace FlashLink.Views
         {
             ChartViewModel chartModel = MainWindow.Locator.ChartViewModel;
             // The filter runs first, so the statistics calculated next cover only the narrowed
-            // time range.
-            chartModel.Filter(startTime.Value.Value, endTime.Value.Value);
+            // time range. An empty start or end leaves that side of the range open.
+            chartModel.Filter(startTime.Value ?? DateTime.MinValue, endTime.Value ?? DateTime.MaxValue);
             chartModel.CalculateDataStatistice(false);
             
             this.Close();

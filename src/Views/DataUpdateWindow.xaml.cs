@@ -9,6 +9,7 @@
 using NLog;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -95,15 +96,16 @@ namespace FlashLink.Views
                         // skips this first line and reads fields by these positions.
                         sw.WriteLine(strLine);
 
-                        // Each reading becomes one row. string.Format writes the date in the
-                        // current culture's default format, which Convert.ToDateTime in ImportCSV
-                        // parses back under that culture.
+                        // Each reading becomes one row. The date is written in the current
+                        // culture's default format, which Convert.ToDateTime in ImportCSV parses
+                        // back under that culture; the values are written with the invariant
+                        // culture, so a decimal comma cannot add a field.
                         foreach (DataModel data in MainWindow.Locator.ChartViewModel.DataList)
                         {
                             //内容 
-                            string strLine2 = string.Format("{0},{1},{2},{3},{4},", data.RecordDateTime,
+                            string strLine2 = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},", data.RecordDateTime.ToString(),
                                 data.Chain1Value, data.Chain2Value, data.Chain3Value, data.Chain4Value)
-                                + string.Format("{0},{1},{2},{3},{4}", data.Chain5Value, data.Chain6Value, data.Chain7Value, data.Chain8Value, data.Remark);
+                                + string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4}", data.Chain5Value, data.Chain6Value, data.Chain7Value, data.Chain8Value, data.Remark);
                             sw.WriteLine(strLine2);
 
                             // One dispatcher round trip per row keeps the bar in step with the
@@ -168,20 +170,21 @@ namespace FlashLink.Views
                                 }
                                 else
                                 {
-                                    // Fields are read by position 0 to 9. A line with fewer than
-                                    // ten fields, or a value Convert cannot parse, throws, and the
-                                    // outer catch abandons the whole file without writing a .dlk.
-                                    string[] strLine2 = line.Split(',');
+                                    // Fields are read by position 0 to 9; the remark, last, keeps
+                                    // any commas of its own. A line with fewer than ten fields, or
+                                    // a value Convert cannot parse, throws, and the outer catch
+                                    // abandons the whole file without writing a .dlk.
+                                    string[] strLine2 = line.Split(new[] { ',' }, 10);
                                     DataModel data = new DataModel();
                                     data.RecordDateTime = Convert.ToDateTime(strLine2[0]);
-                                    data.Chain1Value = Convert.ToDouble(strLine2[1]);
-                                    data.Chain2Value = Convert.ToDouble(strLine2[2]);
-                                    data.Chain3Value = Convert.ToDouble(strLine2[3]);
-                                    data.Chain4Value = Convert.ToDouble(strLine2[4]);
-                                    data.Chain5Value = Convert.ToDouble(strLine2[5]);
-                                    data.Chain6Value = Convert.ToDouble(strLine2[6]);
-                                    data.Chain7Value = Convert.ToDouble(strLine2[7]);
-                                    data.Chain8Value = Convert.ToDouble(strLine2[8]);
+                                    data.Chain1Value = Convert.ToDouble(strLine2[1], CultureInfo.InvariantCulture);
+                                    data.Chain2Value = Convert.ToDouble(strLine2[2], CultureInfo.InvariantCulture);
+                                    data.Chain3Value = Convert.ToDouble(strLine2[3], CultureInfo.InvariantCulture);
+                                    data.Chain4Value = Convert.ToDouble(strLine2[4], CultureInfo.InvariantCulture);
+                                    data.Chain5Value = Convert.ToDouble(strLine2[5], CultureInfo.InvariantCulture);
+                                    data.Chain6Value = Convert.ToDouble(strLine2[6], CultureInfo.InvariantCulture);
+                                    data.Chain7Value = Convert.ToDouble(strLine2[7], CultureInfo.InvariantCulture);
+                                    data.Chain8Value = Convert.ToDouble(strLine2[8], CultureInfo.InvariantCulture);
                                     data.Remark = strLine2[9];
 
                                     dataList.Add(data);

@@ -42,12 +42,10 @@ namespace FlashLink.Views
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            // Unregistering here releases this window's Messenger registration, for every operation.
+            Messenger.Default.Unregister<object>(this, "MsgProgressWindowClose");
             if (Operation == "LoadData")
             {
-                // Unregistering here releases this window's Messenger registration, and it happens
-                // only for LoadData.
-                Messenger.Default.Unregister<object>(this, "MsgProgressWindowClose");
-
                 if (CancelToken)
                 {
                     MainWindow mainWindow = Application.Current.MainWindow as MainWindow;

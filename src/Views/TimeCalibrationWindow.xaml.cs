@@ -22,6 +22,7 @@ namespace FlashLink.Views
             ShowTimer.Tick += new EventHandler(ShowTimerFunction);
             ShowTimer.Interval = new TimeSpan(0, 0, 0, 1, 0);
             ShowTimer.Start();
+            Closed += (sender, e) => ShowTimer.Stop();
         }
 
         public void ShowTimerFunction(object sender, EventArgs e)
