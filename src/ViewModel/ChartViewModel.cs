@@ -1255,7 +1255,7 @@ namespace FlashLink.ViewModel
 		}
 
 
-		private double UpdateTemperatureValue(double value, bool updateToFahrenheit)
+		internal static double UpdateTemperatureValue(double value, bool updateToFahrenheit)
 		{
 			double result = 0;
 

@@ -194,8 +194,8 @@ namespace FlashLink.ViewModel
             {
                 var item = new WarningProperty();
                 // 记录仪按摄氏度保存报警值，华氏度显示的通道换算回摄氏度
-                item.LowerLimit = (o.ChainUnit == EnumChainUnit.Fahrenheit ? Math.Round((o.MinAlarm - 32D) / 1.8D, 1) : o.MinAlarm).ToString();
-                item.UpperLimit = (o.ChainUnit == EnumChainUnit.Fahrenheit ? Math.Round((o.MaxAlarm - 32D) / 1.8D, 1) : o.MaxAlarm).ToString();
+                item.LowerLimit = (o.ChainUnit == EnumChainUnit.Fahrenheit ? ChartViewModel.UpdateTemperatureValue(o.MinAlarm, false) : o.MinAlarm).ToString();
+                item.UpperLimit = (o.ChainUnit == EnumChainUnit.Fahrenheit ? ChartViewModel.UpdateTemperatureValue(o.MaxAlarm, false) : o.MaxAlarm).ToString();
                 item.Enable = o.Alarm;
                 ParamModel.WarningPropertyList.Add(item);
             });
