@@ -12,7 +12,7 @@ using System.IO;
 namespace FlashLink
 {
     /// <summary>
-    /// ValidationWindow.xaml 的交互逻辑
+    /// ValidationUC.xaml 的交互逻辑
     /// </summary>
     public partial class ValidationUC : UserControl
     {

@@ -27,7 +27,7 @@ using FlashLink.Util;
 namespace FlashLink.Views
 {
     /// <summary>
-    /// DataUpdate.xaml 的交互逻辑
+    /// DataUpdateWindow.xaml 的交互逻辑
     /// </summary>
     public partial class DataUpdateWindow : Window
     {

@@ -10,7 +10,7 @@ using System.Windows.Controls;
 namespace FlashLink.Views
 {
     /// <summary>
-    /// AddEditMailDialog.xaml 的交互逻辑
+    /// SystemAddEditMailDialog.xaml 的交互逻辑
     /// </summary>
     public partial class SystemAddEditMailDialog : Window
     {
