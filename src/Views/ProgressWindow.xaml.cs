@@ -4,6 +4,7 @@
  * which of the two happened: the message clears it before closing, so Window_Closed cancels only
  * after a user close.
  */
+using FlashLink.config;
 using FlashLink.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using System;
@@ -44,7 +45,7 @@ namespace FlashLink.Views
         {
             // Unregistering here releases this window's Messenger registration, for every operation.
             Messenger.Default.Unregister<object>(this, "MsgProgressWindowClose");
-            if (Operation == "LoadData")
+            if (Operation == GlobalConstants.ProcessOperationLoadData)
             {
                 if (CancelToken)
                 {

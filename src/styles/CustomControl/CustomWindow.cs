@@ -195,13 +195,13 @@ namespace FlashLink.styles.CustomControl
             // unchanged, but the setting is still saved.
             if (language == "ChineseLanguageMenu")
             {
-                CommonSetting.Language = "Chinese";
+                CommonSetting.Language = GlobalConstants.LanguageChinese;
                 EnglishLanguageMenu.IsChecked = false;
                 LanguageResourceHelper.SetLanguageToChinese();
             }
             else if (language == "EnglishLanguageMenu")
             {
-                CommonSetting.Language = "English";
+                CommonSetting.Language = GlobalConstants.LanguageEnglish;
                 ChineseLanguageMenu.IsChecked = false;
                 LanguageResourceHelper.SetLanguageToEnglish();
             }
