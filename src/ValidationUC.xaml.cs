@@ -156,7 +156,6 @@ namespace FlashLink
                             var model = subItem.FilterData.FirstOrDefault(o => o.RecordDateTime == item);
                             if (model == null)
                             {
-                                DataModel model1 = null;
                                 var firstModel = subItem.FilterData.FirstOrDefault();
                                 if (firstModel == null)
                                 {
@@ -164,9 +163,8 @@ namespace FlashLink
                                 }
                                 else
                                 {
-                                    model1 = firstModel;
                                     subItem.FilterData.Remove(firstModel);
-                                    subItem.FinalFilterData.Add(model1);
+                                    subItem.FinalFilterData.Add(firstModel);
                                 }
                             }
                             else
@@ -284,7 +282,7 @@ namespace FlashLink
                     //set color  目前是1个等级 1个颜色
                     System.Drawing.Color color = System.Drawing.Color.FromArgb(item.Color.Value.A, item.Color.Value.R, item.Color.Value.G, item.Color.Value.B);
                     //GraphPane.AddCurve()传递的参数包括 曲线名称，x数据，y数据，颜色，Symbol符号类型
-                    LineItem myCurve = myPane.AddCurve(item.NameInChart, list, color, SymbolType.None);
+                    myPane.AddCurve(item.NameInChart, list, color, SymbolType.None);
                 }
                 loopIndex++;
             }
@@ -451,7 +449,7 @@ namespace FlashLink
         {
             ValidationViewModel ViewModel = MainWindow.Locator.ValidationViewModel;
             int count = zedGraphControl.GraphPane.CurveList.Count;
-            LineItem item = null;
+            LineItem item;
             foreach (var dataItem in ViewModel.DataList)
             {
                 for (int i = 0; i < count; i++)

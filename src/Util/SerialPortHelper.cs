@@ -162,9 +162,7 @@ namespace FlashLink.Util
                 var send = CustomExtension.StringToByteArray("3C 00 01 00 02 3F 3E");
                 WritePort(send, 0, send.Length);
 
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -223,9 +221,7 @@ namespace FlashLink.Util
 
                 WritePort(send, 0, send.Length);
 
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -249,9 +245,7 @@ namespace FlashLink.Util
                 var send = CustomExtension.StringToByteArray("3C 00 06 00 02 44 3E");
                 WritePort(send, 0, send.Length);
 
-                var buf =  GetSerialData(wait);
-
-                return buf;
+                return GetSerialData(wait);
             }
             catch (Exception)
             {
@@ -286,9 +280,7 @@ namespace FlashLink.Util
                 sendList.Add(byte.Parse("3E", System.Globalization.NumberStyles.HexNumber)); //帧尾
 
                 WritePort(sendList.ToArray(), 0, sendList.Count);
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -316,17 +308,15 @@ namespace FlashLink.Util
                 sendList.Add(byte.Parse("00", System.Globalization.NumberStyles.HexNumber)); //命令
                 sendList.Add(byte.Parse("03", System.Globalization.NumberStyles.HexNumber)); //命令
                 if (pattern == EnumPowerPatterns.LowerPowerMode)
-                    sendList.Add((byte) 0x80);
+                    sendList.Add(0x80);
                 else if (pattern == EnumPowerPatterns.StandardMode)
-                    sendList.Add((byte) 0x01);
+                    sendList.Add(0x01);
                 sendList.Add(CustomExtension.CalculateSumOfBytes(sendList));
                 sendList.Add(byte.Parse("3E", System.Globalization.NumberStyles.HexNumber)); //帧尾
 
 
                 WritePort(sendList.ToArray(), 0, sendList.Count);
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -358,9 +348,7 @@ namespace FlashLink.Util
                 sendList.Add(byte.Parse("3E", System.Globalization.NumberStyles.HexNumber)); //帧尾
 
                 WritePort(sendList.ToArray(), 0, sendList.Count);
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -395,9 +383,7 @@ namespace FlashLink.Util
                 sendList.Add(byte.Parse("3E", System.Globalization.NumberStyles.HexNumber)); //帧尾
 
                 WritePort(sendList.ToArray(), 0, sendList.Count);
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -447,9 +433,7 @@ namespace FlashLink.Util
                 sendList.Add(byte.Parse("3E", System.Globalization.NumberStyles.HexNumber)); //帧尾
 
                 WritePort(sendList.ToArray(), 0, sendList.Count);
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -482,10 +466,10 @@ namespace FlashLink.Util
                 else
                     sendList.Add(byte.Parse("03", System.Globalization.NumberStyles.HexNumber));
                 if (way == EnumStopWay.StopByFullMemory)
-                    sendList.Add((byte)1);
+                    sendList.Add(1);
                 else if (way == EnumStopWay.TimeToStop)
                 {
-                    sendList.Add(((byte)2));
+                    sendList.Add(2);
                     sendList.Add(((byte) (endDate.Value.Year%100)));
                     sendList.Add(((byte) (endDate.Value.Month)));
                     sendList.Add(((byte) (endDate.Value.Day)));
@@ -494,23 +478,20 @@ namespace FlashLink.Util
                     sendList.Add(((byte) (endDate.Value.Second)));
                 }
                 else if (way == EnumStopWay.FirstInFirstOut)
-                    sendList.Add((byte)3);
+                    sendList.Add(3);
                else if (way == EnumStopWay.StopByTimes)
                 {
-                    sendList.Add((byte)4);
-                    Int16 tmp = (Int16)count;
-                    sendList.AddRange(CustomExtension.ShortToBytes(tmp, true));
+                    sendList.Add(4);
+                    sendList.AddRange(CustomExtension.ShortToBytes((Int16)count, true));
                 }
                else if ( way == EnumStopWay.ManualStop)
-                   sendList.Add((byte)5);
+                   sendList.Add(5);
                 sendList.Add(CustomExtension.CalculateSumOfBytes(sendList));
                 sendList.Add(byte.Parse("3E", System.Globalization.NumberStyles.HexNumber)); //帧尾
 
 
                 WritePort(sendList.ToArray(), 0, sendList.Count);
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -550,9 +531,9 @@ namespace FlashLink.Util
                     if (Decimal.TryParse(e.LowerLimit, out lowerLimit) && Decimal.TryParse(e.UpperLimit, out upLimit))
                     {
                         if (e.Enable) 
-                            dataRange.Add((byte) 1);
+                            dataRange.Add(1);
                         else
-                            dataRange.Add((byte) 0);
+                            dataRange.Add(0);
 
                         var mutilCount = 1;
                         try
@@ -584,9 +565,7 @@ namespace FlashLink.Util
                 sendList.Add(byte.Parse("3E", System.Globalization.NumberStyles.HexNumber)); //帧尾
 
                 WritePort(sendList.ToArray(), 0, sendList.Count);
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -626,9 +605,7 @@ namespace FlashLink.Util
                 sendList.Add(byte.Parse("3E", System.Globalization.NumberStyles.HexNumber)); //帧尾
 
                 WritePort(sendList.ToArray(), 0, sendList.Count);
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -656,16 +633,14 @@ namespace FlashLink.Util
                 sendList.Add(byte.Parse("00", System.Globalization.NumberStyles.HexNumber)); //命令
                 sendList.Add(byte.Parse("03", System.Globalization.NumberStyles.HexNumber)); //命令
                 if (unit == EnumUnit.Celsius)
-                    sendList.Add(((byte)0x11));
+                    sendList.Add(0x11);
                 else if (unit == EnumUnit.Fahrenheit)
-                    sendList.Add(((byte)0xAA));
+                    sendList.Add(0xAA);
                 sendList.Add(CustomExtension.CalculateSumOfBytes(sendList));
                 sendList.Add(byte.Parse("3E", System.Globalization.NumberStyles.HexNumber)); //帧尾
 
                 WritePort(sendList.ToArray(), 0, sendList.Count);
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -689,8 +664,7 @@ namespace FlashLink.Util
                 var send = CustomExtension.StringToByteArray("3C 00 1E 00 02 5C 3E");
                 WritePort(send, 0, send.Length);
 
-                var buf =  GetSerialData();
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -710,7 +684,7 @@ namespace FlashLink.Util
             {
                 var send = CustomExtension.StringToByteArray("3C 00 19 00 02 57 3E");
                 WritePort(send, 0, send.Length);
-                return  GetSerialData();
+                return GetSerialData();
             }
             catch (Exception)
             {
@@ -790,9 +764,7 @@ namespace FlashLink.Util
                 sendList.Add(byte.Parse("3E", System.Globalization.NumberStyles.HexNumber)); //帧尾
 
                 WritePort(sendList.ToArray(), 0, sendList.Count);
-                var buf =  GetSerialData();
-
-                return buf;
+                return GetSerialData();
             }
             catch (Exception)
             {

@@ -501,7 +501,6 @@ namespace FlashLink.ViewModel
 				//1.获得数据的总长度 
 				var resultLenth = MainWindow.SerialPortHelperInstance.GetDataTotalPackagesCount(); //要求PC 读取记录总数指令
 				int pageCount = resultLenth.BytesToInt();
-				decimal pageCountDecimal = (decimal)pageCount;
 
 				System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
 				{
@@ -569,7 +568,7 @@ namespace FlashLink.ViewModel
 					System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
 					{
 						viewModel.Value++;
-						percentage += new decimal(100) / (pageCountDecimal);
+						percentage += new decimal(100) / pageCount;
 						viewModel.Percentage = (int)percentage;
 					}));
 				}
@@ -1257,7 +1256,7 @@ namespace FlashLink.ViewModel
 
 		internal static double UpdateTemperatureValue(double value, bool updateToFahrenheit)
 		{
-			double result = 0;
+			double result;
 
 			if (value == -3276.7 || value == -32767)
 			{

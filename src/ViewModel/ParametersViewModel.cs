@@ -52,7 +52,6 @@ namespace FlashLink.ViewModel
                 var app = (MainWindow)Application.Current.MainWindow;
                 Application.Current.Dispatcher.Invoke(() => { app.StatusLabel.Content = LanguageResourceHelper.GetMessage("InSeting"); });
                 var chainStr = LanguageResourceHelper.GetMessage("ChainStr");
-                var count = MainWindow.Locator.ChartViewModel.DeviceParametersData!.StartedChainCount;
                 var index = 1;
                 var hasError = false;
                 ParamModel.WarningPropertyList.ToList().ForEach(e =>
@@ -92,7 +91,7 @@ namespace FlashLink.ViewModel
                 MainWindow.SerialPortHelperInstance.SaveSavedMode(ParamModel.SavedModeSelectedValue);
                 MainWindow.SerialPortHelperInstance.SaveStartupWay(ParamModel.StartModeSelectedValue, ParamModel.StartTime);
                 MainWindow.SerialPortHelperInstance.SaveStopWay(ParamModel.StopModeSelectedValue, ParamModel.StopTime, ParamModel.StopTimes);
-                MainWindow.SerialPortHelperInstance.SaveChainAlarmProperty(ParamModel.WarningPropertyList.ToList(), MainWindow.Locator.ChartViewModel.DeviceParametersData!.ChainsInfo);
+                MainWindow.SerialPortHelperInstance.SaveChainAlarmProperty(ParamModel.WarningPropertyList.ToList(), MainWindow.Locator.ChartViewModel.DeviceParametersData.ChainsInfo);
                 MainWindow.SerialPortHelperInstance.SaveDateTimeNow();
                 MainWindow.SerialPortHelperInstance.ResetDeviceData();
                 Task.Delay(1000).Wait();
@@ -188,7 +187,7 @@ namespace FlashLink.ViewModel
             ParamModel.StopModeSelectedValue = param.StopWay;
             ParamModel.StopTime = param.TimeStopDateTime;
             ParamModel.StopTimes = param.StopNumber;
-            ChainCount = param!.ChainsInfo!.Count;
+            ChainCount = param.ChainsInfo.Count;
             ParamModel.WarningPropertyList.Clear();
             param.ChainsInfo.ForEach(o =>
             {

@@ -162,7 +162,7 @@ namespace FlashLink.styles.CustomControl
             // then mapped from the element into window coordinates.
             Point point = WindowState == WindowState.Maximized ?
                 new Point(0.0, element.ActualHeight) :
-                new Point((double)Left + BorderThickness.Left, element.ActualHeight + Top + BorderThickness.Top);
+                new Point(Left + BorderThickness.Left, element.ActualHeight + Top + BorderThickness.Top);
             point = element.TransformToAncestor(this).Transform(point);
             SystemCommands.ShowSystemMenu(this, point);
         }
@@ -190,7 +190,6 @@ namespace FlashLink.styles.CustomControl
         {
             // Reread first, so settings saved elsewhere since this window opened are kept.
             CommonSetting = SettingHelper.GetSetting<CommonSetting>(SettingHelper.CommonSettingPath);
-            var mergedDictionaries = Application.Current.Resources.MergedDictionaries;
             // Only these two exact names change the language; any other string leaves it
             // unchanged, but the setting is still saved.
             if (language == "ChineseLanguageMenu")

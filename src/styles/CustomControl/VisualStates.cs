@@ -20,10 +20,10 @@ namespace FlashLink.styles.CustomControl
             FrameworkElement implementationRoot = GetImplementationRoot(dependencyObject);
             if (implementationRoot == null)
             {
-                return (VisualStateGroup)null;
+                return null;
             }
             else
-                return VisualStateManager.GetVisualStateGroups(implementationRoot).OfType<VisualStateGroup>().Where<VisualStateGroup>((Func<VisualStateGroup, bool>)(group => string.CompareOrdinal(groupName, group.Name) == 0)).FirstOrDefault<VisualStateGroup>();
+                return VisualStateManager.GetVisualStateGroups(implementationRoot).OfType<VisualStateGroup>().Where(group => string.CompareOrdinal(groupName, group.Name) == 0).FirstOrDefault();
         }
 
         public static FrameworkElement GetImplementationRoot(DependencyObject dependencyObject)
@@ -35,7 +35,7 @@ namespace FlashLink.styles.CustomControl
             if (1 == VisualTreeHelper.GetChildrenCount(dependencyObject))
                 return VisualTreeHelper.GetChild(dependencyObject, 0) as FrameworkElement;
             else
-                return (FrameworkElement)null;
+                return null;
         }
     }
 }
