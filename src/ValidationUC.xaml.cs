@@ -42,8 +42,8 @@ namespace FlashLink
         /// <summary>
         /// 渲染验证的图表
         /// </summary>
-        /// <param name="empty">前台传来的参数</param>
-        public void RenderValidationGraph(object empty)
+        /// <param name="timeRange">前台传来的参数</param>
+        public void RenderValidationGraph(object timeRange)
         {
             ValidationViewModel ViewModel = MainWindow.Locator.ValidationViewModel;
             //如果对象为null直接返回
@@ -96,31 +96,31 @@ namespace FlashLink
             myPane.GraphObjList.Clear();
             string strChain = LanguageResourceHelper.GetMessage("ChainStr");
 
-            List<DateTime> tempallDateTime = new List<DateTime>();
+            List<DateTime> allRecordTimes = new List<DateTime>();
             foreach (var item in ViewModel.DataList)
             {
                 if (item.Enable)
                 {
-                    tempallDateTime.AddRange(item.FilterData.Select(e => e.RecordDateTime));
+                    allRecordTimes.AddRange(item.FilterData.Select(e => e.RecordDateTime));
                 }
             }
-            tempallDateTime = tempallDateTime.Distinct().ToList();
-            tempallDateTime.Sort();
+            allRecordTimes = allRecordTimes.Distinct().ToList();
+            allRecordTimes.Sort();
             //待取的日期 - 如果是传入的图表时间范围就取值
-            if (empty != null && empty.ToString().Contains("|"))
+            if (timeRange != null && timeRange.ToString().Contains("|"))
             {
-                var ss = empty.ToString().Split('|');
-                DateTime st = DateTime.Parse(ss[0]);
-                DateTime et = DateTime.Parse(ss[1]);
-                tempallDateTime = tempallDateTime.FindAll(x => x >= st && x <= et);
+                var dates = timeRange.ToString().Split('|');
+                DateTime rangeStart = DateTime.Parse(dates[0]);
+                DateTime rangeEnd = DateTime.Parse(dates[1]);
+                allRecordTimes = allRecordTimes.FindAll(x => x >= rangeStart && x <= rangeEnd);
             }
-            ViewModel.TempallDateTime = tempallDateTime;
+            ViewModel.AllRecordTimes = allRecordTimes;
 
-            int QTime = 1;
-            if (tempallDateTime.Count > 1000 && tempallDateTime.Count < 10000)
-                QTime = 10;
-            else if (tempallDateTime.Count > 10000)
-                QTime = 50;
+            int sampleStep = 1;
+            if (allRecordTimes.Count > 1000 && allRecordTimes.Count < 10000)
+                sampleStep = 10;
+            else if (allRecordTimes.Count > 10000)
+                sampleStep = 50;
             //对每个数据进行处理
             bool start = false;
             foreach (var subItem in ViewModel.DataList)
@@ -128,18 +128,18 @@ namespace FlashLink
                 if (subItem.Enable)
                 {
                     subItem.FinalFilterData.Clear();
-                    int Time = 0;
+                    int timeCount = 0;
 
-                    foreach (var item in tempallDateTime)
+                    foreach (var item in allRecordTimes)
                     {
                         if (start)
                         {
                             //优化图表
-                            ++Time;
-                            if (Time != 1 && Time != tempallDateTime.Count)
+                            ++timeCount;
+                            if (timeCount != 1 && timeCount != allRecordTimes.Count)
                             {
                                 //采用1 50 100 。。。的规律
-                                if (Time % QTime != 0)
+                                if (timeCount % sampleStep != 0)
                                 {
                                     continue;
                                 }
@@ -290,10 +290,10 @@ namespace FlashLink
             {
                 //只统计启用的曲线，停用曲线的FinalFilterData不再刷新
                 var firstFinalFilterData = ViewModel.DataList.FirstOrDefault(e => e.Enable)?.FinalFilterData ?? new List<DataModel>();
-                int AuniformityTotal = firstFinalFilterData.Count;
-                int FailCunt = 0;
+                int uniformityTotal = firstFinalFilterData.Count;
+                int failCount = 0;
                 List<string> FailChainNameList = new List<string>();
-                double uniformi = 0;
+                double uniformity = 0;
                 loopIndex = 0;
                 foreach (var item in firstFinalFilterData)
                 {
@@ -362,28 +362,28 @@ namespace FlashLink
                         }
                         else
                         {
-                            FailCunt++;
+                            failCount++;
                             FailChainNameList.Add(d.Name);
                         }
                         loopIndex++;
                     }
-                    if (FailCunt > AuniformityTotal / 2)
+                    if (failCount > uniformityTotal / 2)
                     {
                         //可以使用以下Linq查询获取统计数据信息:
-                        var uniformiList = FailChainNameList.GroupBy(o => o).Select(g => new
+                        var failChainGroups = FailChainNameList.GroupBy(o => o).Select(g => new
                         {
                             Key = g.Key,
                             count = g.Count()
                         }).OrderByDescending(c => c.count);
-                        var failChainName = uniformiList.ToList()[0].Key;
+                        var failChainName = failChainGroups.ToList()[0].Key;
                     }
 
-                    double capacity = (maxValue - minValue) / AuniformityTotal;
+                    double capacity = (maxValue - minValue) / uniformityTotal;
 
                     //总均匀度
-                    uniformi += capacity;
+                    uniformity += capacity;
                 }
-                ViewModel.Uniformity = uniformi.ToString();
+                ViewModel.Uniformity = uniformity.ToString();
             }
             catch (Exception e)
             {
@@ -413,7 +413,7 @@ namespace FlashLink
                 zedGraphControl.AxisChange(); // 一定要有这行，否则改变坐标没效果   
                 zedGraphControl.Invalidate();  // 一定要有这行，否则改变坐标没效果
                 zedGraphControl.ZoomOutAll(zedGraphControl.GraphPane);
-                if (ViewModel.TempallDateTime.Count > 19)
+                if (ViewModel.AllRecordTimes.Count > 19)
                 {
                     myPane.XAxis.Scale.MinorStepAuto = false;
                     myPane.XAxis.Scale.MinorStep = (myPane.XAxis.Scale.Max - myPane.XAxis.Scale.Min) / 20;

@@ -36,7 +36,7 @@ namespace FlashLink.ViewModel
         public ICommand OutPdfCommand { get; set; }
 
 
-        public List<DateTime> TempallDateTime
+        public List<DateTime> AllRecordTimes
         {
             get { return GetPropertyValue<List<DateTime>>(); }
             set { SetPropertyValue(value); }
@@ -175,9 +175,9 @@ namespace FlashLink.ViewModel
         {
             ShowLoadFilesCommand = new RelayCommand(ShowLoadFilesDialog);
             ShowLoadFolderCommand = new RelayCommand(ShowLoadFolderDialog);
-            OKCommand = new RelayCommand(OK);
-            OutCommand = new RelayCommand(OUT);
-            OutPdfCommand = new RelayCommand(PDF);
+            OKCommand = new RelayCommand(Query);
+            OutCommand = new RelayCommand(ExportExcel);
+            OutPdfCommand = new RelayCommand(ExportPdf);
             DataList = new ObservableCollection<DataAnalysis>();
             StartDate = DateTime.Now;
             EndDate = DateTime.Now;
@@ -475,7 +475,7 @@ namespace FlashLink.ViewModel
             }
         }
 
-        public void OK()
+        public void Query()
         {
             Messenger.Default.Send<object>(null, "Querying");
             new Thread(() =>
@@ -498,18 +498,18 @@ namespace FlashLink.ViewModel
             }).Start();
         }
 
-        public void OUT()
+        public void ExportExcel()
         {
-            if (TempallDateTime == null || TempallDateTime.Count == 0)
+            if (AllRecordTimes == null || AllRecordTimes.Count == 0)
             {
                 System.Windows.Forms.MessageBox.Show(LanguageResourceHelper.GetMessage("Message_ChooseFile"));
                 return;
             }
             int outtype = 0;
-            ChooseVerificationType ct = new ChooseVerificationType();
-            if (ct.ShowDialog() ?? true)
+            ChooseVerificationType chooseDialog = new ChooseVerificationType();
+            if (chooseDialog.ShowDialog() ?? true)
             {
-                outtype = ct.flag;
+                outtype = chooseDialog.VerificationType;
             }
             if (outtype==0)
             {
@@ -671,8 +671,8 @@ namespace FlashLink.ViewModel
                           double max2 = 0;
                           double min2 = 0;
                           double avg2 = 0;
-                          bool frist = true;
-                          foreach (DateTime time in TempallDateTime)
+                          bool first = true;
+                          foreach (DateTime time in AllRecordTimes)
                           {
                               max = 0;
                               min = 0;
@@ -680,23 +680,23 @@ namespace FlashLink.ViewModel
                               max2 = 0;
                               min2 = 0;
                               avg2 = 0;
-                              frist = true;
+                              first = true;
 
                               dataRow = sheet.CreateRow(rowIndex);
                               newCell = dataRow.CreateCell(0);
                               newCell.SetCellValue(time.ToString("yyyy-MM-dd HH:mm:ss"));
                               rowcol = 1;
 
-                              int counttttt = 0;
+                              int recordCount = 0;
                               foreach (DataAnalysis item in DataList)
                               {
                                   var data = item.FilterData.Find(x => x.RecordDateTime == time);
                                   if (data != null)
                                   {
 
-                                      if (frist)
+                                      if (first)
                                       {
-                                          frist = false;
+                                          first = false;
                                           switch (outtype)
                                           {
                                               case 1:
@@ -793,7 +793,7 @@ namespace FlashLink.ViewModel
                                           default:
                                               break;
                                       }
-                                      counttttt++;
+                                      recordCount++;
 
                                   }
                                   else
@@ -828,7 +828,7 @@ namespace FlashLink.ViewModel
                                       newCell = dataRow.CreateCell(rowcol++);
                                       newCell.SetCellValue(min);
                                       newCell = dataRow.CreateCell(rowcol++);
-                                      newCell.SetCellValue(Math.Round(avg / counttttt, 1));
+                                      newCell.SetCellValue(Math.Round(avg / recordCount, 1));
                                       break;
                                   case 2:
                                       newCell = dataRow.CreateCell(rowcol++);
@@ -836,7 +836,7 @@ namespace FlashLink.ViewModel
                                       newCell = dataRow.CreateCell(rowcol++);
                                       newCell.SetCellValue(min2);
                                       newCell = dataRow.CreateCell(rowcol++);
-                                      newCell.SetCellValue(Math.Round(avg2 / counttttt, 1));
+                                      newCell.SetCellValue(Math.Round(avg2 / recordCount, 1));
                                       break;
                                   case 3:
                                       newCell = dataRow.CreateCell(rowcol++);
@@ -848,9 +848,9 @@ namespace FlashLink.ViewModel
                                       newCell = dataRow.CreateCell(rowcol++);
                                       newCell.SetCellValue(min2);
                                       newCell = dataRow.CreateCell(rowcol++);
-                                      newCell.SetCellValue(Math.Round(avg / counttttt, 1));
+                                      newCell.SetCellValue(Math.Round(avg / recordCount, 1));
                                       newCell = dataRow.CreateCell(rowcol++);
-                                      newCell.SetCellValue(Math.Round(avg2 / counttttt, 1));
+                                      newCell.SetCellValue(Math.Round(avg2 / recordCount, 1));
                                       break;
                                   default:
                                       break;
@@ -889,7 +889,7 @@ namespace FlashLink.ViewModel
             }
         }
 
-        public void PDF()
+        public void ExportPdf()
         {
             string defaultExt = "pdf";
             string text = "pdf";
@@ -917,7 +917,7 @@ namespace FlashLink.ViewModel
                     {
                         PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(path, FileMode.Create));
 
-                        writer.PageEvent = new yemaevent();
+                        writer.PageEvent = new PageNumberEvent();
                         document.Open();
                         string fontpath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language", "simsun.ttc,1");
                         BaseFont basefont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, false);
@@ -970,12 +970,12 @@ namespace FlashLink.ViewModel
                         cell = new PdfPCell(new Phrase("波动度", font2));
                         cell.Colspan = 1;
                         table.AddCell(cell);
-                        double maxavg = 0.0;
-                        double maxmin = 0.0;
+                        double minAverage = 0.0;
+                        double maxAverage = 0.0;
                         double maxmax = 0.0;
                         double minmin = 0.0;
-                        string maxavgname = "";
-                        string maxminname = "";
+                        string minAverageName = "";
+                        string maxAverageName = "";
                         string maxmaxname = "";
                         string minminname = "";
                         bool first = true;
@@ -984,10 +984,10 @@ namespace FlashLink.ViewModel
                             if (first)
                             {
                                 first = false;
-                                maxavg = item.avg;
-                                maxavgname = item.Name;
-                                maxmin = item.avg;
-                                maxminname = item.Name;
+                                minAverage = item.avg;
+                                minAverageName = item.Name;
+                                maxAverage = item.avg;
+                                maxAverageName = item.Name;
                                 maxmax = item.max;
                                 maxmaxname = item.Name;
                                 minmin = item.min;
@@ -995,15 +995,15 @@ namespace FlashLink.ViewModel
                             }
                             else
                             {
-                                if (maxavg > item.avg)
+                                if (minAverage > item.avg)
                                 {
-                                    maxavg = item.avg;
-                                    maxavgname = item.Name;
+                                    minAverage = item.avg;
+                                    minAverageName = item.Name;
                                 }
-                                if (maxmin < item.avg)
+                                if (maxAverage < item.avg)
                                 {
-                                    maxmin = item.avg;
-                                    maxminname = item.Name;
+                                    maxAverage = item.avg;
+                                    maxAverageName = item.Name;
                                 }
 
                                 if (maxmax < item.max)
@@ -1076,13 +1076,13 @@ namespace FlashLink.ViewModel
                         cell.Rowspan = 4;
                         table.AddCell(cell);
 
-                        cell = new PdfPCell(new Phrase(string.Format("平均值最大值：{0}， 点位：{1}", maxmin, maxminname), font2));
+                        cell = new PdfPCell(new Phrase(string.Format("平均值最大值：{0}， 点位：{1}", maxAverage, maxAverageName), font2));
                         cell.Colspan = 8;
                         cell.Rowspan = 1;
                         cell.BorderWidthBottom = 0;
                         cell.BorderWidthTop = 0;
                         table.AddCell(cell);
-                        cell = new PdfPCell(new Phrase(string.Format("平均值最小值：{0}， 点位：{1}", maxavg, maxavgname), font2));
+                        cell = new PdfPCell(new Phrase(string.Format("平均值最小值：{0}， 点位：{1}", minAverage, minAverageName), font2));
                         cell.Colspan = 8;
                         cell.Rowspan = 1;
                         cell.BorderWidthBottom = 0;
@@ -1107,7 +1107,7 @@ namespace FlashLink.ViewModel
                         cell.Colspan = cellcount;
                         table.AddCell(cell);
                         int subsum = (int)(Math.Ceiling(DataList.Count / 8d));
-                        int lostindex = 0;
+                        int nextPointIndex = 0;
                         if (subsum == 0)
                         {
                             subsum = 1;
@@ -1124,24 +1124,24 @@ namespace FlashLink.ViewModel
                                 List<DataAnalysis> subdata = new List<DataAnalysis>();
                                 for (int subj = 0; subj < 8; subj++)
                                 {
-                                    subitem = DataList[lostindex++];
+                                    subitem = DataList[nextPointIndex++];
                                     cell = new PdfPCell(new Phrase(subitem.Name, font2));
                                     cell.Colspan = 1;
                                     table.AddCell(cell);
                                     subdata.Add(subitem);
                                 }
 
-                                foreach (DateTime time in TempallDateTime)
+                                foreach (DateTime time in AllRecordTimes)
                                 {
                                     cell = new PdfPCell(new Phrase(time.ToString("yyyy-MM-dd HH:mm:ss"), font2));
                                     cell.Colspan = 2;
                                     table.AddCell(cell);
                                     string temp = "";
                                     DataModel subindexdata = null;
-                                    for (int ssss = 0; ssss < 8; ssss++)
+                                    for (int pointIndex = 0; pointIndex < 8; pointIndex++)
                                     {
                                         temp = "";
-                                        subindexdata = subdata[ssss].FilterData.Find(x => x.RecordDateTime == time);
+                                        subindexdata = subdata[pointIndex].FilterData.Find(x => x.RecordDateTime == time);
                                         if (subindexdata != null)
                                         {
                                             if (DataTypeSelectValue == EnumChainDataType.Temperature)
@@ -1189,7 +1189,7 @@ namespace FlashLink.ViewModel
                                     List<DataAnalysis> subdata = new List<DataAnalysis>();
                                     for (int subj = 0; subj < lastsum; subj++)
                                     {
-                                        subitem = DataList[lostindex++];
+                                        subitem = DataList[nextPointIndex++];
                                         cell = new PdfPCell(new Phrase(subitem.Name, font2));
                                         cell.Colspan = 1;
                                         table.AddCell(cell);
@@ -1197,24 +1197,24 @@ namespace FlashLink.ViewModel
                                     }
 
                                     //用空白的点位和格式补齐
-                                    for (int fuz = 0; fuz < 8 - lastsum; fuz++)
+                                    for (int blankIndex = 0; blankIndex < 8 - lastsum; blankIndex++)
                                     {
                                         cell = new PdfPCell(new Phrase("", font2));
                                         cell.Colspan = 1;
                                         table.AddCell(cell);
                                     }
 
-                                    foreach (DateTime time in TempallDateTime)
+                                    foreach (DateTime time in AllRecordTimes)
                                     {
                                         cell = new PdfPCell(new Phrase(time.ToString("yyyy-MM-dd HH:mm:ss"), font2));
                                         cell.Colspan = 2;
                                         table.AddCell(cell);
                                         string temp = "";
                                         DataModel subindexdata = null;
-                                        for (int ssss = 0; ssss < lastsum; ssss++)
+                                        for (int pointIndex = 0; pointIndex < lastsum; pointIndex++)
                                         {
                                             temp = "";
-                                            subindexdata = subdata[ssss].FilterData.Find(x => x.RecordDateTime == time);
+                                            subindexdata = subdata[pointIndex].FilterData.Find(x => x.RecordDateTime == time);
                                             if (subindexdata != null)
                                             {
                                                 if (DataTypeSelectValue == EnumChainDataType.Temperature)
@@ -1230,7 +1230,7 @@ namespace FlashLink.ViewModel
                                             cell.Colspan = 1;
                                             table.AddCell(cell);
                                         }
-                                        for (int fuz = 0; fuz < 8 - lastsum; fuz++)
+                                        for (int blankIndex = 0; blankIndex < 8 - lastsum; blankIndex++)
                                         {
                                             cell = new PdfPCell(new Phrase("", font2));
                                             cell.Colspan = 1;
@@ -1261,10 +1261,10 @@ namespace FlashLink.ViewModel
             }).Start();
             }
         }
-        public class yemaevent:PdfPageEventHelper
+        public class PageNumberEvent:PdfPageEventHelper
         {
             public static int allrecordcount = 0;
-            public static int allyema = 0;
+            public static int allPageCount = 0;
             public override void OnEndPage(PdfWriter writer, Document document)
             {
                 string fontpath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"Language", "simsun.ttc,1");

@@ -8,26 +8,26 @@ namespace FlashLink.Views
     /// </summary>
     public partial class ChooseVerificationType : Window
     {
-        public int flag = 0;
+        public int VerificationType = 0;
         public ChooseVerificationType()
         {
             InitializeComponent();
         }
         private void WD_Click(object sender, RoutedEventArgs e)
         {
-            flag = 1;
+            VerificationType = 1;
             DialogResult = true;
         }
 
         private void SD_Click(object sender, RoutedEventArgs e)
         {
-            flag = 2;
+            VerificationType = 2;
             DialogResult = true;
         }
 
         private void WSD_Click(object sender, RoutedEventArgs e)
         {
-            flag = 3;
+            VerificationType = 3;
             DialogResult = true;
         }
 
