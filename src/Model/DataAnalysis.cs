@@ -28,25 +28,25 @@ namespace FlashLink.Model
         /// The stored string is kept as given and only the getter shortens it, so bindings show the
         /// shortened form.
         /// </summary>
-        public string MaxValue { get => s1(GetPropertyValue<String>()); set => SetPropertyValue(value); }
+        public string MaxValue { get => KeepOneDecimal(GetPropertyValue<String>()); set => SetPropertyValue(value); }
         public double max { get => GetPropertyValue<double>(); set => SetPropertyValue(value); }        
 
-        public string MinValue { get => s1(GetPropertyValue<String>()); set => SetPropertyValue(value); }
+        public string MinValue { get => KeepOneDecimal(GetPropertyValue<String>()); set => SetPropertyValue(value); }
         public double min { get => GetPropertyValue<double>(); set => SetPropertyValue(value); }        
 
-        public string AverageValue { get => s2(GetPropertyValue<String>()); set => SetPropertyValue(value); }
+        public string AverageValue { get => KeepTwoDecimals(GetPropertyValue<String>()); set => SetPropertyValue(value); }
         public double avg { get => GetPropertyValue<double>(); set => SetPropertyValue(value); }        
 
-        public string MaximumDiff { get => s1(GetPropertyValue<String>()); set => SetPropertyValue(value); }
+        public string MaximumDiff { get => KeepOneDecimal(GetPropertyValue<String>()); set => SetPropertyValue(value); }
 
-        public string Variance { get => s2(GetPropertyValue<String>()); set => SetPropertyValue(value); }
+        public string Variance { get => KeepTwoDecimals(GetPropertyValue<String>()); set => SetPropertyValue(value); }
 
-        public string Deviation { get => s2(GetPropertyValue<String>()); set => SetPropertyValue(value); }
+        public string Deviation { get => KeepTwoDecimals(GetPropertyValue<String>()); set => SetPropertyValue(value); }
 
-        public string Fluctuate { get => s2(GetPropertyValue<String>()); set => SetPropertyValue(value); }
+        public string Fluctuate { get => KeepTwoDecimals(GetPropertyValue<String>()); set => SetPropertyValue(value); }
 
         //只返回1位小数
-        private string s1(string s)
+        private string KeepOneDecimal(string s)
         {
             // Truncates rather than rounds: "12.345" becomes "12.3", "12" becomes "12.0" and
             // "12.3" is kept; null gives an empty string.
@@ -68,7 +68,7 @@ namespace FlashLink.Model
             return s;
         }
         //只返回2位小数
-        private string s2(string s)
+        private string KeepTwoDecimals(string s)
         {
             if (s == null)
                 return "";

@@ -535,7 +535,7 @@ namespace FlashLink.Util
                         else
                             dataRange.Add(0);
 
-                        var mutilCount = 1;
+                        var multiple = 1;
                         try
                         {
                             if (channelInfos[index].ChainDataType == EnumChainDataType.Temperature ||
@@ -543,7 +543,7 @@ namespace FlashLink.Util
                                 channelInfos[index].ChainDataType == EnumChainDataType.Gas_Pressure ||
                                 channelInfos[index].ChainDataType == EnumChainDataType.Pressure)
                             {
-                                mutilCount = 10;
+                                multiple = 10;
                             }
                         }
                         catch (Exception)
@@ -551,11 +551,11 @@ namespace FlashLink.Util
 
                         }
 
-                        var convertLower = Convert.ToInt16(lowerLimit*mutilCount);
-                        var convertuUp = Convert.ToInt16(upLimit*mutilCount);
+                        var convertLower = Convert.ToInt16(lowerLimit*multiple);
+                        var convertUpper = Convert.ToInt16(upLimit*multiple);
 
                         dataRange.AddRange(CustomExtension.ShortToBytes(convertLower, true));
-                        dataRange.AddRange(CustomExtension.ShortToBytes(convertuUp, true));
+                        dataRange.AddRange(CustomExtension.ShortToBytes(convertUpper, true));
                     }
                     index++;
                 });
@@ -806,16 +806,16 @@ namespace FlashLink.Util
         /// 读取串口数据
         /// </summary>
         /// <param name="wait">是否等待返回值</param>
-        /// <param name="waitTime">等待次数</param>
+        /// <param name="waitCount">等待次数</param>
         /// <param name="waitSecond">等待时间总长</param>
-        private List<byte> GetSerialData(bool wait = true, int waitTime = 0,double waitSecond = 0.6)
+        private List<byte> GetSerialData(bool wait = true, int waitCount = 0,double waitSecond = 0.6)
         {
             Task.Delay(20).Wait();
 
             var startTime = DateTime.Now;
             double totalSecond = 0;
 
-            var tmp = new List<byte>();
+            var received = new List<byte>();
             while (serialPort.BytesToRead > 0 || totalSecond <= waitSecond)
             {
                 totalSecond = (DateTime.Now - startTime).TotalSeconds;
@@ -832,7 +832,7 @@ namespace FlashLink.Util
                         {
                             System.Windows.Forms.Application.DoEvents();
                             serialPort.Read(readBuffer, 0, len);
-                            tmp.AddRange(readBuffer);
+                            received.AddRange(readBuffer);
                         }
                         catch (TimeoutException)
                         {
@@ -841,23 +841,23 @@ namespace FlashLink.Util
                 }
             }
 
-            if ((waitTime > 3 || !wait) && !tmp.Any())
+            if ((waitCount > 3 || !wait) && !received.Any())
             {
                 throw new SerialNoResponseException();
             }
-            if (wait && tmp.Count == 0)
+            if (wait && received.Count == 0)
             {
-                waitTime += 1;
-                return GetSerialData(wait, waitTime, waitSecond);
+                waitCount += 1;
+                return GetSerialData(wait, waitCount, waitSecond);
             }
             {
-                CheckSum(tmp);
+                CheckSum(received);
 
-                var tmpList = tmp.GetRange(3, 2);
-                tmpList.Reverse();
-                var count = BitConverter.ToInt16(tmpList.ToArray(), 0);
+                var lengthBytes = received.GetRange(3, 2);
+                lengthBytes.Reverse();
+                var count = BitConverter.ToInt16(lengthBytes.ToArray(), 0);
 
-                var resultList = tmp.GetRange(5, (count - 2));
+                var resultList = received.GetRange(5, (count - 2));
                 return resultList;
             }
         }

@@ -42,15 +42,15 @@ namespace FlashLink.Util
             }
 
             //使用StreamReader读取文本
-            using (var f = new StreamReader(path, Encoding.UTF8))
+            using (var streamReader = new StreamReader(path, Encoding.UTF8))
             {
                 //使用JsonTextReader读取Json数据
-                using (var ff = new JsonTextReader(f))
+                using (var jsonReader = new JsonTextReader(streamReader))
                 {
                     //转换成JsonToken
-                    JToken t = JToken.ReadFrom(ff);
+                    JToken token = JToken.ReadFrom(jsonReader);
                     //再转为Json字符串
-                    string serializeObject = JsonConvert.SerializeObject(t);
+                    string serializeObject = JsonConvert.SerializeObject(token);
 
                     return JsonConvert.DeserializeObject<T>(serializeObject);
                 }

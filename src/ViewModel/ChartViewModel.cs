@@ -499,8 +499,8 @@ namespace FlashLink.ViewModel
 				IsLoadingData = true;
 				ProcessViewModel viewModel = MainWindow.Locator.ProcessViewModel;
 				//1.获得数据的总长度 
-				var resultLenth = MainWindow.SerialPortHelperInstance.GetDataTotalPackagesCount(); //要求PC 读取记录总数指令
-				int pageCount = resultLenth.BytesToInt();
+				var packageCountData = MainWindow.SerialPortHelperInstance.GetDataTotalPackagesCount(); //要求PC 读取记录总数指令
+				int pageCount = packageCountData.BytesToInt();
 
 				System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
 				{
@@ -850,7 +850,7 @@ namespace FlashLink.ViewModel
 			var FrequencyStr = LanguageResourceHelper.GetMessage("MonitorPropertyRecordIntervalStr");
 			var WorkModeStr = LanguageResourceHelper.GetMessage("RecordPropertyRecordModeStr");
 			var tsRecordNum = LanguageResourceHelper.GetMessage("ChartTreeElementRecordNumber");
-			var tsRemaningTime = LanguageResourceHelper.GetMessage("ChartTreeElementRemaningTime");
+			var remainingTimeStr = LanguageResourceHelper.GetMessage("ChartTreeElementRemaningTime");
 			var DowntimeReasonStr = LanguageResourceHelper.GetMessage("ChartTreeElementDowntimeReason");
 			var StartingChainStr = LanguageResourceHelper.GetMessage("ChartTreeElementStartingChain");
 
@@ -862,7 +862,7 @@ namespace FlashLink.ViewModel
 			var highStr = LanguageResourceHelper.GetMessage("ChartTreeElementHighAlarmLimit");
 			var lowStr = LanguageResourceHelper.GetMessage("ChartTreeElementLowAlarmLimit");
 			var upperRangeStr = LanguageResourceHelper.GetMessage("ChartTreeElementUpperRange");
-			var lowrRangeStr = LanguageResourceHelper.GetMessage("ChartTreeElementLowerRange");
+			var lowerRangeStr = LanguageResourceHelper.GetMessage("ChartTreeElementLowerRange");
 
 			var startStr = LanguageResourceHelper.GetMessage("StatusStart");
 			var closeStr = LanguageResourceHelper.GetMessage("StatusClose");
@@ -897,7 +897,7 @@ namespace FlashLink.ViewModel
 
 				TreeNodes[0].ChildNodes.Add(new TreeNode()
 				{
-					NodeName = tsRemaningTime + tsRemaining.Days + dayStr + tsRemaining.Hours + hourStr + tsRemaining.Minutes + minStr + tsRemaining.Seconds + secondStr
+					NodeName = remainingTimeStr + tsRemaining.Days + dayStr + tsRemaining.Hours + hourStr + tsRemaining.Minutes + minStr + tsRemaining.Seconds + secondStr
 				});
 			}
 			else
@@ -906,7 +906,7 @@ namespace FlashLink.ViewModel
 
 				TreeNodes[0].ChildNodes.Add(new TreeNode()
 				{
-					NodeName = tsRemaningTime + tsRemaining.Days + dayStr + tsRemaining.Hours + hourStr + tsRemaining.Minutes + minStr + tsRemaining.Seconds + secondStr
+					NodeName = remainingTimeStr + tsRemaining.Days + dayStr + tsRemaining.Hours + hourStr + tsRemaining.Minutes + minStr + tsRemaining.Seconds + secondStr
 				});
 			}
 
@@ -927,7 +927,7 @@ namespace FlashLink.ViewModel
 					TreeNodes[1].ChildNodes.Add(new TreeNode() { NodeName = chainStr + o.ChainParameter + lowStr + "：" + o.MinAlarm });
 
 					TreeNodes[1].ChildNodes.Add(new TreeNode() { NodeName = chainStr + o.ChainParameter + upperRangeStr + "：" + o.MaxValue });
-					TreeNodes[1].ChildNodes.Add(new TreeNode() { NodeName = chainStr + o.ChainParameter + lowrRangeStr + "：" + o.MinValue });
+					TreeNodes[1].ChildNodes.Add(new TreeNode() { NodeName = chainStr + o.ChainParameter + lowerRangeStr + "：" + o.MinValue });
 				});
 		}
 

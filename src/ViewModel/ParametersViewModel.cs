@@ -61,17 +61,17 @@ namespace FlashLink.ViewModel
                         MessageBox.Show($"{chainStr}{index} {LanguageResourceHelper.GetMessage("MessageUL_Not_Empty")}");
                         hasError = true;
                     }
-                    else if (!decimal.TryParse(e.LowerLimit, out var low1) || !e.LowerLimit.IsValidNumber() || low1 * 10 > 32767 || low1 * 10 < -32767)
+                    else if (!decimal.TryParse(e.LowerLimit, out var lowerLimit) || !e.LowerLimit.IsValidNumber() || lowerLimit * 10 > 32767 || lowerLimit * 10 < -32767)
                     {
                         MessageBox.Show($"{chainStr}{index} {LanguageResourceHelper.GetMessage("MessageLow_Valid_Failed")}");
                         hasError = true;
                     }
-                    else if (!decimal.TryParse(e.UpperLimit, out var max1) || !e.UpperLimit.IsValidNumber() || max1 * 10 > 32767 || max1 * 10 < -32767)
+                    else if (!decimal.TryParse(e.UpperLimit, out var upperLimit) || !e.UpperLimit.IsValidNumber() || upperLimit * 10 > 32767 || upperLimit * 10 < -32767)
                     {
                         MessageBox.Show($"{chainStr}{index} {LanguageResourceHelper.GetMessage("MessageUpper_Valid_Failed")}");
                         hasError = true;
                     }
-                    else if (low1 > max1)
+                    else if (lowerLimit > upperLimit)
                     {
                         MessageBox.Show($"{chainStr}{index} {LanguageResourceHelper.GetMessage("MessageLow_Cannot_Upper")}");
                         hasError = true;

@@ -135,8 +135,8 @@ namespace FlashLink.ViewModel
                 MessageBox.Show(LanguageResourceHelper.GetMessage("MessageSelectMail"));
                 return;
             }
-            var list = Setting.ReceiverList.FirstOrDefault(o => o.Guid == Setting.ReceiverListSelectValue);
-            Setting.ReceiverList.Remove(list);
+            var receiver = Setting.ReceiverList.FirstOrDefault(o => o.Guid == Setting.ReceiverListSelectValue);
+            Setting.ReceiverList.Remove(receiver);
             MessageBox.Show(LanguageResourceHelper.GetMessage("MessageDeleteSuccess"));
             Setting.ReceiverListSelectValue = Guid.Empty;
         }

@@ -174,18 +174,18 @@ namespace FlashLink.Views
                                     // any commas of its own. A line with fewer than ten fields, or
                                     // a value Convert cannot parse, throws, and the outer catch
                                     // abandons the whole file without writing a .dlk.
-                                    string[] strLine2 = line.Split(new[] { ',' }, 10);
+                                    string[] fields = line.Split(new[] { ',' }, 10);
                                     DataModel data = new DataModel();
-                                    data.RecordDateTime = Convert.ToDateTime(strLine2[0]);
-                                    data.Chain1Value = Convert.ToDouble(strLine2[1], CultureInfo.InvariantCulture);
-                                    data.Chain2Value = Convert.ToDouble(strLine2[2], CultureInfo.InvariantCulture);
-                                    data.Chain3Value = Convert.ToDouble(strLine2[3], CultureInfo.InvariantCulture);
-                                    data.Chain4Value = Convert.ToDouble(strLine2[4], CultureInfo.InvariantCulture);
-                                    data.Chain5Value = Convert.ToDouble(strLine2[5], CultureInfo.InvariantCulture);
-                                    data.Chain6Value = Convert.ToDouble(strLine2[6], CultureInfo.InvariantCulture);
-                                    data.Chain7Value = Convert.ToDouble(strLine2[7], CultureInfo.InvariantCulture);
-                                    data.Chain8Value = Convert.ToDouble(strLine2[8], CultureInfo.InvariantCulture);
-                                    data.Remark = strLine2[9];
+                                    data.RecordDateTime = Convert.ToDateTime(fields[0]);
+                                    data.Chain1Value = Convert.ToDouble(fields[1], CultureInfo.InvariantCulture);
+                                    data.Chain2Value = Convert.ToDouble(fields[2], CultureInfo.InvariantCulture);
+                                    data.Chain3Value = Convert.ToDouble(fields[3], CultureInfo.InvariantCulture);
+                                    data.Chain4Value = Convert.ToDouble(fields[4], CultureInfo.InvariantCulture);
+                                    data.Chain5Value = Convert.ToDouble(fields[5], CultureInfo.InvariantCulture);
+                                    data.Chain6Value = Convert.ToDouble(fields[6], CultureInfo.InvariantCulture);
+                                    data.Chain7Value = Convert.ToDouble(fields[7], CultureInfo.InvariantCulture);
+                                    data.Chain8Value = Convert.ToDouble(fields[8], CultureInfo.InvariantCulture);
+                                    data.Remark = fields[9];
 
                                     dataList.Add(data);
                                 }
@@ -205,8 +205,8 @@ namespace FlashLink.Views
                                 // The readings and device settings are serialized together as one
                                 // JSON text, and the whole text is encrypted by RSAHelper before
                                 // writing.
-                                string s = JsonConvert.SerializeObject(file);
-                                string es = RSAHelper.RsaEncrypt(s);
+                                string json = JsonConvert.SerializeObject(file);
+                                string encrypted = RSAHelper.RsaEncrypt(json);
 
                                 FileInfo myFile = new FileInfo(path);
 
@@ -216,7 +216,7 @@ namespace FlashLink.Views
                                 string destPath = myFile.FullName.Substring(0, i) + ".dlk";
 
                                 // WriteAllText replaces any existing file at that path.
-                                File.WriteAllText(destPath, es);
+                                File.WriteAllText(destPath, encrypted);
 
                                  Application.Current.Dispatcher.Invoke(() =>
                                 {

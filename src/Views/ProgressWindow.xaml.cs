@@ -1,8 +1,8 @@
 /*
  * Progress window that closes when a MsgProgressWindowClose message arrives and, for the LoadData
- * operation, cancels the main window's load when the user closes it instead. CancelToken records
- * which of the two happened: the message clears it before closing, so Window_Closed cancels only
- * after a user close.
+ * operation, cancels the main window's load when the user closes it instead. IsClosedByUser
+ * records which of the two happened: the message clears it before closing, so Window_Closed cancels
+ * only after a user close.
  */
 using FlashLink.config;
 using FlashLink.ViewModel;
@@ -21,7 +21,7 @@ namespace FlashLink.Views
     {
         public string Operation { get; set; }
 
-        private bool CancelToken = true;
+        private bool IsClosedByUser = true;
 
         public ProgressWindow()
         {
@@ -31,7 +31,7 @@ namespace FlashLink.Views
              {
                  try
                  {
-                     CancelToken = false;
+                     IsClosedByUser = false;
 
                      Application.Current.Dispatcher.Invoke(() => { this.Close(); });
                  }
@@ -47,7 +47,7 @@ namespace FlashLink.Views
             Messenger.Default.Unregister<object>(this, "MsgProgressWindowClose");
             if (Operation == GlobalConstants.ProcessOperationLoadData)
             {
-                if (CancelToken)
+                if (IsClosedByUser)
                 {
                     MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
                     mainWindow.cancellationTokenSource.Cancel();
